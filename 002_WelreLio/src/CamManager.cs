@@ -1066,7 +1066,7 @@ namespace WelreLio
 			// _clockLED
 			// 
 			this._clockLED.BackColor = Color.Black;
-			this._clockLED.ColonShape = LEDClockCtrl.DigitalDisplay.ColonType.Symmetric;
+			this._clockLED.ColonShape = LEDClockCtrl.DigitalDisplay.ColonType.Circular;
 			this._clockLED.ForeColor = Color.Red;
 			this._clockLED.Location = new System.Drawing.Point(10, 123);
 			this._clockLED.Name = "_clockLED";
