@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -19,5 +21,22 @@ static class Ui
             Thread.Sleep(10);
         }
         return done();
+    }
+
+    /// <summary>
+    /// Answers the next dialog of type T, once it shows.
+    /// </summary>
+    public static void Answer<T>(Action<T> answer) where T : Form
+    {
+        var timer = new Timer { Interval = 100 };
+        timer.Tick += (s, e) =>
+        {
+            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            if (dialog == null)
+                return;
+            timer.Dispose();
+            answer(dialog);
+        };
+        timer.Start();
     }
 }

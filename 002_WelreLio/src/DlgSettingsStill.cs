@@ -81,6 +81,9 @@ namespace WelreLio
 			_bFlipHorizontal			= chkFlipHorizontal.Checked;
 			_bFlipVertical				= chkFlipVertical.Checked;
 			_strPathPictures			= lblPicturePath.Text;
+			// Closes only now, after the values are stored: Mono closes a dialog from a button
+			// with a DialogResult before the button's Click handlers run.
+			DialogResult = DialogResult.OK;
 		}
 		
 		private void btnCancel_Click(object sender, EventArgs e)

@@ -55,7 +55,6 @@ namespace WelreLio
 			// btnOK
 			// 
 			btnOK.Anchor = ((AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			btnOK.Location = new System.Drawing.Point(247, 212);
 			btnOK.Name = "btnOK";
 			btnOK.Size = new System.Drawing.Size(75, 23);

@@ -65,6 +65,9 @@ namespace WelreLio {
 			FormatVideo format = (FormatVideo) cboxResolution.SelectedValue;
 			_sizeVideo = format._sizeImage;
 			_nFrameRate = (int) updnFrameRate.Value;
+			// Closes only now, after the values are stored: Mono closes a dialog from a button
+			// with a DialogResult before the button's Click handlers run.
+			DialogResult = DialogResult.OK;
 		}
 
 		private void btnCancel_Click(object sender, EventArgs e) {
@@ -139,7 +142,6 @@ namespace WelreLio {
 			// 
 			btnOK = new System.Windows.Forms.Button();
 			btnOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-			btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			btnOK.Location = new System.Drawing.Point(74, 98);
 			btnOK.Name = "btnOK";
 			btnOK.Size = new System.Drawing.Size(75, 23);

@@ -232,16 +232,16 @@ namespace WelreLio
 
                         // Frame intervals are in 100 ns units, and 10,000,000 / interval gives
                         // frames per second; 333333 gives 30. The longest interval yields the
-                        // lowest rate. 6 and 32 stay in place when the guarding interval is zero
-                        // or negative.
+                        // lowest rate. 6 and 32 stay in place when the interval divided by is
+                        // zero or negative.
                         int iMinFramesPerSecond = 6;
-                        if (streamCaps.MinFrameInterval > 0)
+                        if (streamCaps.MaxFrameInterval > 0)
                         {
                             iMinFramesPerSecond =
                                 (int)(10 * 1000 * 1000 / streamCaps.MaxFrameInterval);
                         }
                         int iMaxFramesPerSecond = 32;
-                        if (streamCaps.MaxFrameInterval > 0)
+                        if (streamCaps.MinFrameInterval > 0)
                         {
                             iMaxFramesPerSecond =
                                 (int)(10 * 1000 * 1000 / streamCaps.MinFrameInterval);
@@ -576,15 +576,20 @@ namespace WelreLio
                 }
                 // The stride is derived from the buffer size: 640x480 RGB24 gives 921600 / 480 =
                 // 1920 bytes per row. A zero height in _sizeVideo would divide by zero here.
-                using (Bitmap bmpBuffer = new Bitmap(_sizeVideo.Width, _sizeVideo.Height,
-                    cbBufferSize / _sizeVideo.Height, PixelFormat.Format24bppRgb,
-                    buffer))
+                int stride = cbBufferSize / _sizeVideo.Height;
+                // The rows are copied out into a bitmap of its own, because the grabber's buffer
+                // is not ours to keep; a bitmap made around that buffer would not do, as Mono's
+                // GDI+ reads such a 24-bit bitmap as 32 bits a pixel.
+                _bmpSnapshot = new Bitmap(_sizeVideo.Width, _sizeVideo.Height, PixelFormat.Format24bppRgb);
+                BitmapData bits = _bmpSnapshot.LockBits(new Rectangle(Point.Empty, _sizeVideo),
+                    ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+                byte[] row = new byte[_sizeVideo.Width * 3];
+                for (int y = 0; y < _sizeVideo.Height; y++)
                 {
-                    // The clone copies the pixels out, because bmpBuffer wraps the grabber's
-                    // buffer directly rather than owning its own memory.
-                    _bmpSnapshot = bmpBuffer.Clone(new Rectangle(Point.Empty, bmpBuffer.Size),
-                        PixelFormat.Format24bppRgb);
+                    Marshal.Copy(buffer + y * stride, row, 0, row.Length);
+                    Marshal.Copy(row, 0, bits.Scan0 + y * bits.Stride, row.Length);
                 }
+                _bmpSnapshot.UnlockBits(bits);
             }
             finally
             {

@@ -150,7 +150,8 @@ namespace DirectShowLib
             if (owner == null)
                 return;
             var format = ((VideoInfoHeader)sample.Format).BmiHeader;
-            var bmp = new Bitmap(format.Width, format.Height, PixelFormat.Format24bppRgb);
+            // Shown as a 32-bit bitmap: Mono's GDI+ draws a 24-bit one at its own size as nothing.
+            var bmp = new Bitmap(format.Width, format.Height, PixelFormat.Format32bppRgb);
             BitmapData bits = bmp.LockBits(new Rectangle(Point.Empty, bmp.Size), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
             int stride = sample.Data.Length / format.Height;
             // The rows come bottom-up.

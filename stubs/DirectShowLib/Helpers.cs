@@ -14,12 +14,12 @@ namespace DirectShowLib
     /// <summary>
     /// A device of one category, read from the device list: one line a device, a category word
     /// (camera, microphone, videocodec, audiocodec) and a name. The list is the file that
-    /// STANDIN_DEVICES names, else devices.txt beside this assembly; it is read at each call, so
+    /// STANDIN_DEVICES names, else devices.txt beside the program; it is read at each call, so
     /// a line added or removed is a device plugged in or out.
     /// </summary>
     public class DsDevice
     {
-        internal static readonly Dictionary<string, Guid> Categories = new Dictionary<string, Guid>
+        private static readonly Dictionary<string, Guid> Categories = new Dictionary<string, Guid>
         {
             { "camera", FilterCategory.VideoInputDevice },
             { "microphone", FilterCategory.AudioInputDevice },
@@ -30,21 +30,24 @@ namespace DirectShowLib
         public string Name { get; private set; }
         public DeviceMoniker Mon { get; private set; }
 
-        internal static string[] ReadDeviceList()
+        /// <summary>
+        /// The category word and the name of each listed device; other lines are skipped.
+        /// </summary>
+        internal static IEnumerable<string[]> ReadDeviceList()
         {
             string path = Environment.GetEnvironmentVariable("STANDIN_DEVICES") ??
-                Path.Combine(Path.GetDirectoryName(typeof(DsDevice).Assembly.Location), "devices.txt");
-            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "devices.txt");
+            return (File.Exists(path) ? File.ReadAllLines(path) : new string[0])
+                .Select(line => line.Trim().Split(new[] { ' ' }, 2))
+                .Where(words => words.Length == 2 && Categories.ContainsKey(words[0])).ToList();
         }
 
         public static DsDevice[] GetDevicesOfCat(Guid category)
         {
             var devices = new List<DsDevice>();
-            foreach (string line in ReadDeviceList())
+            foreach (string[] words in ReadDeviceList())
             {
-                string[] words = line.Trim().Split(new[] { ' ' }, 2);
-                Guid lineCategory;
-                if (words.Length == 2 && Categories.TryGetValue(words[0], out lineCategory) && lineCategory == category)
+                if (Categories[words[0]] == category)
                     devices.Add(new DsDevice { Name = words[1], Mon = new DeviceMoniker(words[0], words[1], devices.Count) });
             }
             return devices.ToArray();
