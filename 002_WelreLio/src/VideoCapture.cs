@@ -232,7 +232,7 @@ namespace WelreLio
 
                         // Frame intervals are in 100 ns units, and 10,000,000 / interval gives
                         // frames per second; 333333 gives 30. The longest interval yields the
-                        // lowest rate. 6 and 32 stay in place when the interval divided by is
+                        // lowest rate. 6 and 32 stay in place when the interval to divide by is
                         // zero or negative.
                         int iMinFramesPerSecond = 6;
                         if (streamCaps.MaxFrameInterval > 0)
