@@ -88,6 +88,17 @@ public class CamManagerTests : IDisposable
         dialog.Controls.OfType<Button>().First(b => b.Text == text).PerformClick();
     }
 
+    // Clicks the folder button and chooses the folder in the folder browser that it opens.
+    static void ChooseFolder(Form dialog, string button, string folder, string answer)
+    {
+        Ui.Answer<Form>(browser =>
+        {
+            Get<FolderBrowserDialog>(dialog, "_dlgFolderBrowser").SelectedPath = folder;
+            Click(browser, answer);
+        }, "DialogForm");
+        Get<Button>(dialog, button).PerformClick();
+    }
+
     [Fact]
     public void Start_lists_the_devices_and_previews_the_first_camera()
     {
@@ -203,6 +214,34 @@ public class CamManagerTests : IDisposable
         Assert.Equal(5, video.MaxRecordingSeconds);
         Assert.False(video.ConfirmRecordStart);
         Assert.Equal(5, Settings.Default.MaxRecordingSeconds);
+    }
+
+    [Fact]
+    public void Chosen_folders_hold_on_OK_and_the_old_ones_stand_again_after_Cancel()
+    {
+        string chosen = Directory.CreateDirectory(Path.Combine(_dir, "chosen")).FullName;
+        Start();
+        Ui.Answer<DlgSettingsStill>(dialog =>
+        {
+            ChooseFolder(dialog, "btnFolderPicture", chosen, "OK");
+            Click(dialog, "OK");
+        });
+        _cam.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First().DropDownItems["menuitemSettings"].PerformClick();
+        Get<Button>(_cam, "btnSnapshot").PerformClick();
+        Assert.True(File.Exists(Path.Combine(chosen, "Picture1.jpg")));
+
+        var video = Get<DlgSettingsVideo>(_cam, "_dlgOptionsVideo");
+        string shown = null;
+        Ui.Answer<DlgSettingsVideo>(dialog =>
+        {
+            ChooseFolder(dialog, "btnFolderVideo", chosen, "OK");
+            shown = video.PathVideos;
+            Click(dialog, "Cancel");
+        });
+        Get<ToolStripMenuItem>(_cam, "menuitemVideoSettings").PerformClick();
+        Assert.Equal(chosen, shown);
+        Assert.Equal(_dir, video.PathVideos);
+        Assert.Equal(_dir, Settings.Default.SavePathVideos);
     }
 
     [Fact]

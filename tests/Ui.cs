@@ -24,14 +24,14 @@ static class Ui
     }
 
     /// <summary>
-    /// Answers the next dialog of type T, once it shows.
+    /// Answers the next dialog of type T (and of the class named, if one is), once it shows.
     /// </summary>
-    public static void Answer<T>(Action<T> answer) where T : Form
+    public static void Answer<T>(Action<T> answer, string className = null) where T : Form
     {
         var timer = new Timer { Interval = 100 };
         timer.Tick += (s, e) =>
         {
-            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (className == null || f.GetType().Name == className));
             if (dialog == null)
                 return;
             timer.Dispose();
