@@ -107,6 +107,7 @@ public class CamManagerTests : IDisposable
         Assert.Equal(new[] { "Stand-in Microphone" }, Devices("_menuitemsAudioDevices").Select(m => m.Text));
         Assert.True(Devices("_menuitemsVideoDevices")[0].Checked);
         Assert.True(ShowsAt(Preview(), 400, CameraA));
+        Assert.Equal(new Size(640, 480), Get<SplitContainer>(_cam, "splitContainer1").Panel1.ClientSize);
         Assert.True(Get<Button>(_cam, "btnSnapshot").Enabled && Get<Button>(_cam, "btnRecord").Enabled);
     }
 

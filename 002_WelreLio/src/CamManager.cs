@@ -696,6 +696,15 @@ namespace WelreLio
 		}
 
 
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			// Mono sizes the split container's panels only when the form loads, after the
+			// constructor's fit, so the panel is fitted again once they are laid out.
+			this.ResizeVideoPanel();
+		}
+
+
 		protected void ResizeVideoPanel()
 		{
 			if (_dlgVideoFormat == null)
