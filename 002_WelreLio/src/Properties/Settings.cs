@@ -12,8 +12,8 @@ namespace WelreLio.Properties {
         
         protected override void OnPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e) {
             base.OnPropertyChanged(sender, e);
-            global::System.EventHandler handler = (e.PropertyName == "SavePathPictures") ? SavePathPicturesChanged : (e.PropertyName == "SavePathVideos") ? SavePathVideosChanged : null;
-            if (handler != null) handler(this, global::System.EventArgs.Empty);
+            if (e.PropertyName == "SavePathPictures" && SavePathPicturesChanged != null) SavePathPicturesChanged(this, global::System.EventArgs.Empty);
+            if (e.PropertyName == "SavePathVideos" && SavePathVideosChanged != null) SavePathVideosChanged(this, global::System.EventArgs.Empty);
         }
     }
 }
