@@ -107,8 +107,16 @@ public class CamManagerTests : IDisposable
         Assert.Equal(new[] { "Stand-in Microphone" }, Devices("_menuitemsAudioDevices").Select(m => m.Text));
         Assert.True(Devices("_menuitemsVideoDevices")[0].Checked);
         Assert.True(ShowsAt(Preview(), 400, CameraA));
-        Assert.Equal(new Size(640, 480), Get<SplitContainer>(_cam, "splitContainer1").Panel1.ClientSize);
+        Panel panel = Get<SplitContainer>(_cam, "splitContainer1").Panel1;
+        Assert.Equal(new Size(640, 480), panel.ClientSize);
         Assert.True(Get<Button>(_cam, "btnSnapshot").Enabled && Get<Button>(_cam, "btnRecord").Enabled);
+
+        // A panel a little wider than tall, but narrower than 4:3, fits the video by its width.
+        _cam.ClientSize += new Size(-110, 20);
+        Application.DoEvents();
+        PictureBox view = panel.Controls.OfType<PictureBox>().Single();
+        Assert.True(panel.ClientSize.Width > panel.ClientSize.Height && panel.ClientRectangle.Contains(view.Bounds));
+        Assert.Equal(panel.ClientSize.Width, view.Width);
     }
 
     [Fact]
@@ -161,6 +169,17 @@ public class CamManagerTests : IDisposable
         using (var picture = new Bitmap(Path.Combine(_dir, "Picture2.png")))
             Assert.True(ShowsAt(picture, 5, CameraA) && ShowsAt(picture, 475, Color.White));
         Assert.True(Settings.Default.ImageFlipVertical);
+
+        // A format chosen and then closed away with the close box does not take effect.
+        Ui.Answer<DlgSettingsStill>(dialog =>
+        {
+            Get<ComboBox>(dialog, "cboxPictureFormats").SelectedIndex = 2;
+            dialog.Close();
+        });
+        _cam.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First().DropDownItems["menuitemSettings"].PerformClick();
+        Get<Button>(_cam, "btnSnapshot").PerformClick();
+        using (var picture = new Bitmap(Path.Combine(_dir, "Picture3.png")))
+            Assert.Equal(ImageFormat.Png, picture.RawFormat);
     }
 
     [Fact]
@@ -210,6 +229,12 @@ public class CamManagerTests : IDisposable
         {
             Get<NumericUpDown>(dialog, "updnMaxRecordingTime").Value = 9;
             Click(dialog, "Cancel");
+        });
+        Get<ToolStripMenuItem>(_cam, "menuitemVideoSettings").PerformClick();
+        Ui.Answer<DlgSettingsVideo>(dialog =>
+        {
+            Get<NumericUpDown>(dialog, "updnMaxRecordingTime").Value = 9;
+            dialog.Close();
         });
         Get<ToolStripMenuItem>(_cam, "menuitemVideoSettings").PerformClick();
         Assert.Equal(5, video.MaxRecordingSeconds);
@@ -290,6 +315,11 @@ public class WelreLioRulesTests
         Assert.Equal(new Size(640, 480), new DlgVideoFormat(formats).Resolution);
         Settings.Default.VideoSize = new Size(320, 240);
         Assert.Equal(new Size(320, 240), new DlgVideoFormat(formats).Resolution);
+        // A stored rate above what the fallback size allows is brought within its limits.
+        formats[1] = new FormatVideo(new Size(640, 480), 5, 15);
+        Settings.Default.VideoSize = new Size(800, 600);
+        Settings.Default.VideoFramesPerSecond = 30;
+        Assert.Equal(15, new DlgVideoFormat(formats).FrameRate);
     }
 
     [Fact]
@@ -302,5 +332,33 @@ public class WelreLioRulesTests
         Assert.Equal("Stand-in Audio Codec", dialog.AudioCompressor);
         Settings.Default.CompressorVideo = Settings.Default.CompressorAudio = "";
         Assert.Null(new DlgSettingsVideo().AudioCompressor);
+        // With no codecs installed at all, both lists stay empty.
+        string devices = Path.GetTempFileName();
+        File.WriteAllText(devices, "camera Stand-in Camera A\n");
+        Environment.SetEnvironmentVariable("STANDIN_DEVICES", devices);
+        try
+        {
+            dialog = new DlgSettingsVideo();
+            Assert.Null(dialog.VideoCompressor);
+            Assert.Null(dialog.AudioCompressor);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("STANDIN_DEVICES", null);
+            File.Delete(devices);
+        }
+    }
+
+    [Fact]
+    public void Preview_starts_again_after_StopAndRaze()
+    {
+        using (var form = new Form())
+        using (var capture = new VideoCapture("Stand-in Camera A", "", new Panel { Parent = form }, form))
+        {
+            Assert.True(capture.PreviewStart(new Size(320, 240), 30));
+            capture.StopAndRaze();
+            Assert.True(capture.PreviewStart(new Size(320, 240), 30));
+            Assert.True(capture.SupportsSnapshot);
+        }
     }
 }

@@ -18,11 +18,7 @@ namespace WelreLio
 
 		// Read-only properties.
 		public Boolean PlayShutterSound							{ get { return _bShutterSound; } }
-		/// <summary>
-		/// Reads the combo box directly, so it returns the current selection rather than the value
-		/// kept by OK. It is null when nothing is selected.
-		/// </summary>
-		public ImageFormat PictureFormat			{ get { return cboxPictureFormats.SelectedValue as ImageFormat; } }
+		public ImageFormat PictureFormat			{ get { return _formatPicture; } }
 		public Boolean FlipHorizontal											{ get { return _bFlipHorizontal; } }
 		public Boolean FlipVertical												{ get { return _bFlipVertical; } }
 		/// <summary>

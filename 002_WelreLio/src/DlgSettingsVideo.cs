@@ -84,6 +84,12 @@ namespace WelreLio
 			RestoreStoredValues();
 		}
 		
+		private void DlgSettingsVideo_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			// The close box discards the changes, as Cancel does.
+			if( DialogResult != DialogResult.OK ) RestoreStoredValues();
+		}
+		
 		// Overrides.
 		protected void RestoreStoredValues()
 		{
@@ -93,14 +99,14 @@ namespace WelreLio
 			updnMaxRecordingTime.Value			= _nMaxRecordingSeconds;
 
 			// Note lack of codec selections are always OK.
-			if( _strVideoCompressor == "" ) cboxVideoCompressors.SelectedIndex = 0;
+			if( (_strVideoCompressor == "") && (cboxVideoCompressors.Items.Count > 0) ) cboxVideoCompressors.SelectedIndex = 0;
 			else {
 				cboxVideoCompressors.SelectedItem = _strVideoCompressor;
 				// A stored codec that is no longer installed leaves nothing selected, so this
 				// falls back to "none". The count check avoids selecting in an empty list.
 				if( (cboxVideoCompressors.SelectedIndex == -1) && (cboxVideoCompressors.Items.Count > 0) ) cboxVideoCompressors.SelectedIndex = 0;
 			}
-			if( _strAudioCompressor == "" ) cboxAudioCompressors.SelectedIndex = 0;
+			if( (_strAudioCompressor == "") && (cboxAudioCompressors.Items.Count > 0) ) cboxAudioCompressors.SelectedIndex = 0;
 			else {
 				cboxAudioCompressors.SelectedItem = _strAudioCompressor;
 				if( (cboxAudioCompressors.SelectedIndex == -1) && (cboxAudioCompressors.Items.Count > 0) ) cboxAudioCompressors.SelectedIndex = 0;

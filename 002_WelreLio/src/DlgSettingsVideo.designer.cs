@@ -220,6 +220,7 @@ namespace WelreLio
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Video Settings";
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DlgSettingsVideo_FormClosing);
 			((System.ComponentModel.ISupportInitialize)(this.updnMaxRecordingTime)).EndInit();
 			this.ResumeLayout(false);
 			this.PerformLayout();

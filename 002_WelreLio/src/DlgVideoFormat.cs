@@ -87,8 +87,9 @@ namespace WelreLio {
 				FormatVideo format = (FormatVideo) cboxResolution.SelectedValue;
 				_sizeVideo = format._sizeImage;
 			}
-			// Value throws if it lies outside Minimum..Maximum, so the selection change must
-			// already have set the limits for this size.
+			// Value throws if it lies outside Minimum..Maximum, which the selection change has set
+			// for this size, so a stored rate beyond them is brought within them.
+			_nFrameRate = (int) Math.Max(updnFrameRate.Minimum, Math.Min(updnFrameRate.Maximum, _nFrameRate));
 			updnFrameRate.Value = _nFrameRate;
 		}
 

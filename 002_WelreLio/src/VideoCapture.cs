@@ -134,6 +134,7 @@ namespace WelreLio
             _srcVideo = GetFilterByName(FilterCategory.VideoInputDevice, strVideoDeviceName);
             if (_srcVideo == null)
             {
+                ReleaseInterfaces();
                 throw new NullReferenceException("Was the previously-used video device removed?");
             }
             ReadVideoCapabilities();
@@ -604,6 +605,8 @@ namespace WelreLio
 
         public Bitmap TakeSnapshot()
         {
+            // A frame that came after an earlier call had timed out has left the event set.
+            _evtBufferReady.Reset();
             _bTakeSnapshot = true;
             // Returns null when no frame arrives within 3 seconds, for example when the graph has
             // no sample grabber.
@@ -730,6 +733,7 @@ namespace WelreLio
             if ((mediaType.formatType != FormatType.VideoInfo) ||
                 (mediaType.formatSize != Marshal.SizeOf(typeof (VideoInfoHeader))))
             {
+                DsUtils.FreeAMMediaType(mediaType);
                 return;
             }
             try
@@ -777,6 +781,7 @@ namespace WelreLio
             if ((mediaType.formatType != FormatType.WaveEx) ||
                 (mediaType.formatSize != Marshal.SizeOf(typeof (WaveFormatEx))))
             {
+                DsUtils.FreeAMMediaType(mediaType);
                 return;
             }
             try
@@ -809,7 +814,9 @@ namespace WelreLio
         private void InitializeVideoWindow()
         {
             // The owner is set before the child style, and the window is sized before it is made
-            // visible, so it first appears inside the panel at its final position.
+            // visible, so it first appears inside the panel at its final position. RazeGraph drops
+            // the video window, so it is taken from the graph again for each new build.
+            _wndwVideo = _graphBuilder as IVideoWindow;
             int hr = _wndwVideo.put_Owner(_parent.Handle);
             DsError.ThrowExceptionForHR(hr);
             _wndwVideo.put_WindowStyle(WindowStyle.Child | WindowStyle.ClipChildren);
@@ -828,7 +835,7 @@ namespace WelreLio
             // Fits the video's aspect ratio inside the panel and centres it. A 640x480 video in an
             // 800x600 panel fills it at (0,0); in a 400x600 panel it becomes 400x300 at y 150.
             double dRatio = (double) _sizeVideo.Width/_sizeVideo.Height;
-            if (sizeVideo.Width <= sizeVideo.Height)
+            if (sizeVideo.Width <= sizeVideo.Height*dRatio)
             {
                 sizeVideo.Height = (int) (sizeVideo.Width/dRatio);
             }
