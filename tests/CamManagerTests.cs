@@ -216,6 +216,13 @@ public class CamManagerTests : IDisposable
         _cam.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First().DropDownItems["menuitemSettings"].PerformClick();
         Assert.False(Get<DlgSettingsStill>(_cam, "_dlgOptionsStill").FlipHorizontal);
         Assert.False(Settings.Default.ImageFlipHorizontal);
+        Ui.Answer<DlgSettingsStill>(dialog =>
+        {
+            Get<CheckBox>(dialog, "chkFlipHorizontal").Checked = true;
+            dialog.Close();
+        });
+        _cam.MainMenuStrip.Items.OfType<ToolStripMenuItem>().First().DropDownItems["menuitemSettings"].PerformClick();
+        Assert.False(Get<CheckBox>(Get<DlgSettingsStill>(_cam, "_dlgOptionsStill"), "chkFlipHorizontal").Checked);
 
         var video = Get<DlgSettingsVideo>(_cam, "_dlgOptionsVideo");
         Ui.Answer<DlgSettingsVideo>(dialog =>

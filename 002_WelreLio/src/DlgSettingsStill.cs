@@ -59,6 +59,8 @@ namespace WelreLio
 		// Event handlers.
 		private void DlgSettings_FormClosing(object sender, FormClosingEventArgs e)
 		{
+			// The close box discards the changes, as Cancel does.
+			if( DialogResult != DialogResult.OK ) RestoreStoredValues();
 			// Update program settings, in case user selects OK but program is closed without form being closed (ie. ShutdownMode.OnMainFormClose). This also guarantees settings take affect if they are used after the dialog is returned.
 			Properties.Settings.Default.ShutterSound				= _bShutterSound;
 			// Runs after OK and Cancel alike. After Cancel the fields still hold their opening
