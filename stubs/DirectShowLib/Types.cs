@@ -1,5 +1,5 @@
 // Stand-in for DirectShow (DirectShowLib), which needs Windows: the types, constants and interfaces
-// that 002_WelreLio's VideoCapture uses, in the forms it calls them, and nothing more.
+// that WelreLio's VideoCapture uses, in the forms it calls them, and nothing more.
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
