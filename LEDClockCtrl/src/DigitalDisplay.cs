@@ -141,14 +141,13 @@ namespace LEDClockCtrl
         private void CalculateColonRectangles(Rectangle rect)
         {
             colonRect1 = colonRect2 = rect;
-            int width;
             // Both dots sit at the horizontal centre, offset by half a line width.
-            colonRect2.X = colonRect1.X = width = rect.X + (int)((rect.Width - _widthLine) / 2);
+            colonRect2.X = colonRect1.X = rect.X + (int)((rect.Width - _widthLine) / 2);
             // Dots are placed at one third and two thirds of the height, each a square one line
             // width across.
             colonRect1.Y = rect.Y + rect.Height / 3;
             colonRect2.Y = rect.Y + rect.Height * 2 / 3;
-            colonRect1.Height = colonRect1.Width = colonRect2.Height = colonRect2.Width = width = (int)_widthLine;
+            colonRect1.Height = colonRect1.Width = colonRect2.Height = colonRect2.Width = (int)_widthLine;
 
         }
 
