@@ -129,7 +129,7 @@ namespace WelreLio
 		}
 
 
-		private void CamCapture_FormClosing(object sender, FormClosingEventArgs e)
+		private void CamManager_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			// The USB monitor is stopped first so no device callback rebuilds the menus while the
 			// form closes.
@@ -661,7 +661,7 @@ namespace WelreLio
 			}
 		}
 
-		private void menuitemAudioFormat_Click(object sender, EventArgs e)
+		private void menuitemAudioProps_Click(object sender, EventArgs e)
 		{
 			if ( ! _videocap.DisplayAudioPropertyPages())
 			{
@@ -671,7 +671,7 @@ namespace WelreLio
 		}
 
 
-		private void CamCapture_SizeChanged(object sender, EventArgs e)
+		private void CamManager_SizeChanged(object sender, EventArgs e)
 		{
 			if (_videocap == null)
 			{
@@ -893,7 +893,7 @@ namespace WelreLio
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			ToolStripMenuItem menuitemFormSettings;
+			ToolStripMenuItem menuitemStillSettings;
 			ToolStripMenuItem menuitemAbout;
 			ToolStripMenuItem menuitemExit;
 			ToolTip toolTip;
@@ -922,7 +922,7 @@ namespace WelreLio
 			this.menuitemAudioProps = new ToolStripMenuItem();
 			this.menuitemAudioCodecProps = new ToolStripMenuItem();
 			this._menusepAudio = new ToolStripSeparator();
-			menuitemFormSettings = new ToolStripMenuItem();
+			menuitemStillSettings = new ToolStripMenuItem();
 			menuitemAbout = new ToolStripMenuItem();
 			menuitemExit = new ToolStripMenuItem();
 			toolTip = new ToolTip(this.components);
@@ -933,13 +933,13 @@ namespace WelreLio
 			this.menuMain.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// menuitemFormSettings
+			// menuitemStillSettings
 			// 
-			menuitemFormSettings.Name = "menuitemSettings";
-			menuitemFormSettings.Size = new System.Drawing.Size(169, 22);
-			menuitemFormSettings.Text = "&Picture Settings";
-			menuitemFormSettings.ToolTipText = "Modify the settings for saving photographs";
-			menuitemFormSettings.Click += new System.EventHandler(this.menuitemStillSettings_Click);
+			menuitemStillSettings.Name = "menuitemSettings";
+			menuitemStillSettings.Size = new System.Drawing.Size(169, 22);
+			menuitemStillSettings.Text = "&Picture Settings";
+			menuitemStillSettings.ToolTipText = "Modify the settings for saving photographs";
+			menuitemStillSettings.Click += new System.EventHandler(this.menuitemStillSettings_Click);
 			// 
 			// menuitemAbout
 			// 
@@ -1126,7 +1126,7 @@ namespace WelreLio
 			// fileToolStripMenuItem
 			// 
 			this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-			menuitemFormSettings,
+			menuitemStillSettings,
 			this.menuitemVideoSettings,
 			toolStripSeparator2,
 			this._menuitemCheckForUpdate,
@@ -1209,7 +1209,7 @@ namespace WelreLio
 			this.menuitemAudioProps.Size = new System.Drawing.Size(167, 22);
 			this.menuitemAudioProps.Text = "&Properties";
 			this.menuitemAudioProps.ToolTipText = "Display the audio device\'s property pages";
-			this.menuitemAudioProps.Click += new System.EventHandler(this.menuitemAudioFormat_Click);
+			this.menuitemAudioProps.Click += new System.EventHandler(this.menuitemAudioProps_Click);
 			// 
 			// menuitemAudioCodecProps
 			// 
@@ -1241,8 +1241,8 @@ namespace WelreLio
 			this.SizeGripStyle = SizeGripStyle.Show;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "(product name)";
-			this.SizeChanged += new System.EventHandler(this.CamCapture_SizeChanged);
-			this.FormClosing += new FormClosingEventHandler(this.CamCapture_FormClosing);
+			this.SizeChanged += new System.EventHandler(this.CamManager_SizeChanged);
+			this.FormClosing += new FormClosingEventHandler(this.CamManager_FormClosing);
 			this.splitContainer1.Panel1.ResumeLayout(false);
 			this.splitContainer1.Panel1.PerformLayout();
 			this.splitContainer1.Panel2.ResumeLayout(false);
