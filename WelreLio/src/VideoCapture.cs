@@ -667,10 +667,10 @@ namespace WelreLio
                 hr = _graphBuilderCapture.RenderStream(PinCategory.Capture, MediaType.Video, _srcVideo, filtVideoCpr, filtMux);
                 DsError.ThrowExceptionForHR(hr);
                 hr = _graphBuilderCapture.RenderStream(PinCategory.Preview, MediaType.Video, _srcVideo, null, null);
-                // Only failures other than status 262782 abort the build. The capture path is
+                // Only failures other than S_NoPreviewPin abort the build. The capture path is
                 // already rendered at this point, so recording does not depend on a preview
                 // branch.
-                if (!IsHRESULTok(hr) && hr != 262782)
+                if (!IsHRESULTok(hr) && hr != DsResults.S_NoPreviewPin)
                 {
                     DsError.ThrowExceptionForHR(hr);
                 }

@@ -92,6 +92,11 @@ namespace DirectShowLib
         }
     }
 
+    public static class DsResults
+    {
+        public const int S_NoPreviewPin = HR.VFW_S_NOPREVIEWPIN;
+    }
+
     public static class DsUtils
     {
         public static void FreeAMMediaType(AMMediaType mt)
