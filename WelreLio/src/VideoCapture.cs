@@ -1,5 +1,3 @@
-#region
-
 using System;
 using System.Collections.Specialized;
 using System.Drawing;
@@ -9,8 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using DirectShowLib;
 using WelreLio.Properties;
-
-#endregion
 
 namespace WelreLio
 {
@@ -1011,11 +1007,6 @@ namespace WelreLio
             try
             {
                 GetFilterName(filter);
-                object filterObject = filter;
-                if (filterObject == null)
-                {
-                    throw new NullReferenceException("Cannot cast filter to object");
-                }
                 DsCAUUID caGuid;
                 int hr = specifyPages.GetPages(out caGuid);
                 DsError.ThrowExceptionForHR(hr);
